@@ -29,8 +29,8 @@ public class Mouse : Character
     protected override void Start()
     {
         base.Start();
-        // Cached once; a cat spawned later by CatManager is a different object, so after a respawn
-        // this reference becomes null and mice stop detecting the cat.
+        // A cat spawned later by CatManager is a different object, so Update looks the cat up again
+        // once this one is gone.
         cat = GameObject.FindWithTag("Cat"); // Find the cat using the tag
         hole = GameObject.FindWithTag("Hole"); // Find the hole using the tag
         mouseManager = FindObjectOfType<MouseManager>(); // Find the MouseManager in the scene
@@ -76,6 +76,11 @@ public class Mouse : Character
             base.Update(); // Normal movement logic from Character base class
         }
         
+        if (cat == null)
+        {
+            cat = GameObject.FindWithTag("Cat"); // Find the new cat after a respawn
+        }
+
         // Fleeing is never reset, since a fleeing mouse always ends destroyed at the hole or by
         // the cat.
         if (cat != null && !isFleeing && !isEating && Vector3.Distance(transform.position, cat.transform.position) <= detectionRadius)

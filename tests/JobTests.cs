@@ -42,11 +42,40 @@ public class JobTests
     }
 
     [Fact]
+    public void MouseAliveWhenTheCatIsReplacedFleesTheNewCat()
+    {
+        GameObject cat = Put(Playground.catPrefab, -4, 1);
+        GameObject mouse = Put(Playground.mousePrefab, 3, 1);
+        for (int i = 0; i < 3; i++)
+        {
+            Feed(cat);
+        }
+        GameObject newCat = GameObject.FindWithTag("Cat"); // Asleep on the bed, so it stays where it is put
+        newCat.transform.position = mouse.transform.position + new Vector3(-3, 0, 0);
+        Scene.Run(4f);
+        Assert.True(mouse == null);
+        Assert.Contains("Mouse reached the hole.", log.ToString());
+    }
+
+    [Fact]
     public void PlaygroundRunsWithoutErrors()
     {
         Scene.Clear();
         Playground.Main(new[] { "10" });
         Assert.Contains("[8.00] WebSpawner: Spawned a new spider.", log.ToString());
         Assert.DoesNotContain("Error", log.ToString());
+    }
+
+    static GameObject Put(GameObject prefab, float x, float y)
+    {
+        return Object.Instantiate(prefab, new Vector3(x, y, 0), Quaternion.identity);
+    }
+
+    // Puts a mouse on the cat; returns it, destroyed once caught.
+    static GameObject Feed(GameObject cat)
+    {
+        GameObject mouse = Put(Playground.mousePrefab, cat.transform.position.x, cat.transform.position.y);
+        Scene.Run(0.1f);
+        return mouse;
     }
 }
