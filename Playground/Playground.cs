@@ -30,7 +30,6 @@ public static class Playground
         Place("Web (2)", "Untagged", 2, -4, 0.5f);
 
         catPrefab = Creature<Cat>("Cat", 2f);
-        catPrefab.transform.localScale = new Vector3(0.3f, 0.3f, 0.3f);
         Cat cat = catPrefab.GetComponent<Cat>();
         cat.zzzPrefab = Sprite("Zzz");
         cat.agitatedPrefab = Sprite("Agitated");
@@ -62,7 +61,7 @@ public static class Playground
     // One cat at scale 0.3, three mice and one spider.
     public static void Populate()
     {
-        Object.Instantiate(catPrefab, new Vector3(-2, 0, 0), Quaternion.identity);
+        Object.Instantiate(catPrefab, new Vector3(-2, 0, 0), Quaternion.identity).transform.localScale = new Vector3(0.3f, 0.3f, 0.3f);
         for (int i = 0; i < 3; i++)
         {
             Object.Instantiate(mousePrefab, new Vector3(-6 + 6 * i, 4, 0), Quaternion.identity);
