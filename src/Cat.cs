@@ -173,6 +173,7 @@ public class Cat : Character
         }
 
         Vector2 randomDirection = new Vector2(Random.Range(-1f, 1f), Random.Range(-1f, 1f)).normalized;
+        movementDirection = randomDirection; // So base Move keeps the new direction
         rb.velocity = randomDirection * movementSpeed;
     }
 }

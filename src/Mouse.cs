@@ -164,8 +164,7 @@ public class Mouse : Character
         }
         else if (other.CompareTag("Cat"))
         {
-            // Only the exclamation sprite is cleaned up; a yum sprite from eating is left in
-            // place.
+            // A meal in progress still ends on the MouseManager, which clears its yum sprite.
             DestroyMouse();
         }
         else if (other.CompareTag("Cheese") && !isEating && !isFleeing)
@@ -191,7 +190,8 @@ public class Mouse : Character
             yumInstance.GetComponent<SpriteRenderer>().sortingOrder = 5; // Set the sorting order above the playground
         }
 
-        StartCoroutine(FinishEatingAndSpawnAdditionalMouse());
+        // Run by the MouseManager, so a mouse caught mid-meal still gets its extra mouse.
+        mouseManager.StartCoroutine(FinishEatingAndSpawnAdditionalMouse());
     }
 
     IEnumerator FinishEatingAndSpawnAdditionalMouse()

@@ -58,8 +58,6 @@ public class Spider : Character
     {
         if (!isStopped)
         {
-            // Base Move rewrites velocity from movementDirection every frame, so the velocity set
-            // by this class's SetRandomDirection lasts only until the next Update.
             base.Update();
             CheckProximityToMouse();
 
@@ -138,8 +136,6 @@ public class Spider : Character
 
         // Resume normal movement
         isStopped = false;
-        // Changes velocity only; base Move keeps using the old movementDirection from the next
-        // frame.
         SetRandomDirection();
     }
 
@@ -195,6 +191,7 @@ public class Spider : Character
         if (rb != null)
         {
             currentDirection = new Vector2(Random.Range(-1f, 1f), Random.Range(-1f, 1f)).normalized;
+            movementDirection = currentDirection; // So base Move keeps the new direction
             rb.velocity = currentDirection * movementSpeed;
         }
     }

@@ -136,17 +136,22 @@ public class JobTests
     [Fact]
     public void MouseEatsCheeseAndAnExtraMouseComes()
     {
-        GameObject mouse = Put(Playground.mousePrefab, 5, 3);
+        GameObject mouse = Put(Playground.mousePrefab, 5.7f, 3);
+        GameObject caught = Put(Playground.mousePrefab, 4.3f, 3);
         Scene.Run(0.1f);
         Assert.Equal(Vector2.zero, mouse.GetComponent<Rigidbody2D>().velocity);
-        Assert.Equal(1, Count("Mouse(Clone) plays chew"));
+        Assert.Equal(2, Count("Mouse(Clone) plays chew"));
         Assert.NotNull(GameObject.Find("Yum(Clone)"));
+        GameObject cat = Put(Playground.catPrefab, 2.2f, 3); // Reaches only the nearer mouse, mid-meal
+        Scene.Run(Time.deltaTime);
+        Assert.True(caught == null);
+        Object.Destroy(cat);
         Scene.Run(2f);
         Assert.Null(GameObject.Find("Yum(Clone)"));
         Assert.Equal(2f, Speed(mouse), 3);
         Scene.Run(2.9f);
         GameObject[] mice = GameObject.FindGameObjectsWithTag("Mouse");
-        Assert.Equal(2, mice.Length);
+        Assert.Equal(3, mice.Length);
         Near(new Vector3(7, -3.5f, 0), mice[1].transform.position);
         Assert.Equal(new Color(1f, 1f, 1f, 1f), mice[1].GetComponent<SpriteRenderer>().color);
     }
@@ -198,6 +203,8 @@ public class JobTests
     {
         GameObject spider = Put(Playground.spiderPrefab, -6, 3);
         spider.transform.localScale = new Vector3(1.5f, 1.5f, 1.5f);
+        Scene.Run(Time.deltaTime);
+        Vector2 heading = spider.GetComponent<Rigidbody2D>().velocity;
         Scene.Run(0.1f);
         Assert.Equal(1, Count("Spider(Clone) plays rustle"));
         Assert.Equal(Vector2.zero, spider.GetComponent<Rigidbody2D>().velocity);
@@ -207,9 +214,11 @@ public class JobTests
         Assert.Null(GameObject.Find("Spider(Clone)(Clone)"));
         Scene.Run(1.4f);
         GameObject young = GameObject.Find("Spider(Clone)(Clone)");
-        Assert.Equal(new Vector3(0, 4, 0), young.transform.position);
+        Near(new Vector3(0, 4, 0), young.transform.position);
         Assert.Equal(1.5f, young.transform.localScale.x);
+        Scene.Run(Time.deltaTime);
         Assert.Equal(2f, Speed(spider), 3);
+        Assert.NotEqual(heading, spider.GetComponent<Rigidbody2D>().velocity);
     }
 
     [Fact]
