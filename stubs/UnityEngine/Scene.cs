@@ -85,7 +85,7 @@ namespace UnityEngine
 
             foreach (Rigidbody2D body in objects.Select(o => o.GetComponent<Rigidbody2D>()).Where(b => b != null))
             {
-                body.transform.position += (Vector3)(body.velocity * Time.deltaTime);
+                body.transform.position += body.velocity * Time.deltaTime;
             }
             Touch();
 
